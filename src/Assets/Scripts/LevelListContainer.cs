@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class LevelListContainer : MonoBehaviour 
+{
+	public LevelData[] levels;
+}

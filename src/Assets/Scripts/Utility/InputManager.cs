@@ -108,6 +108,9 @@ public static class InputManager
     private static float GetAxisWithDelegate(string inputName, int playerNumber, AxisAction action)
     {
         OuyaSDK.OuyaPlayer ouyaPlayer = (OuyaSDK.OuyaPlayer)playerNumber;
+        float key = KeyboardAxis(inputName, playerNumber);
+        if (key != 0)
+            return key;
         
         switch (inputName)
         {
@@ -121,7 +124,7 @@ public static class InputManager
                     return dpadHoriz;
 
                 // Dpad isn't being pressed, get axis for horiz
-                return OuyaExampleCommon.GetAxis(OuyaSDK.KeyEnum.AXIS_LS_X, ouyaPlayer);
+                return action(OuyaSDK.KeyEnum.AXIS_LS_X, ouyaPlayer);
             case "Vertical":
                 // Dpad check for vertical
                 float dpadVertical = DpadAxis(
@@ -132,7 +135,7 @@ public static class InputManager
                     return dpadVertical;
 
                 // Dpad isn't being pressed, get axis for vertical
-                return -OuyaExampleCommon.GetAxis(OuyaSDK.KeyEnum.AXIS_LS_Y, ouyaPlayer);
+                return -action(OuyaSDK.KeyEnum.AXIS_LS_Y, ouyaPlayer);
             default:
                 return 0f;
         }
@@ -163,6 +166,8 @@ public static class InputManager
         ButtonAction buttAction)
     {
         OuyaSDK.OuyaPlayer ouyaPlayer = (OuyaSDK.OuyaPlayer)playerNumber;
+        if (KeyboardButton(inputName, playerNumber, keyAction))
+            return true;
 
         switch (inputName)
         {

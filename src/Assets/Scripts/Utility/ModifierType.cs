@@ -1,0 +1,6 @@
+/* How a modifier's value is applied to its field */
+public enum ModifierType
+{
+    Multiply,
+    Add
+}

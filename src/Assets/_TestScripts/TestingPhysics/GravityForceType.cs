@@ -1,0 +1,5 @@
+/* How gravity falls off with distance */
+public enum GravityForceType {
+	Linear,
+	Squared
+}

@@ -1,0 +1,6 @@
+/* Which fire input a hardpoint answers to */
+public enum HardpointType
+{
+    Primary,
+    Secondary
+}

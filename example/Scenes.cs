@@ -75,7 +75,7 @@ public static class Scenes
     static GameObject BarPoint()
     {
         GameObject p = Obj("Bar Point");
-        Add<Animator>(p);
+        Add<Animator>(p).SetBool("filled", true); // its controller starts filled
         Add<SpriteRenderer>(Obj("Fill", p));
         return Prefab(p);
     }

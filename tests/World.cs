@@ -14,6 +14,42 @@ public abstract class World : IDisposable
         PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "dogfight-tests-" + Guid.NewGuid().ToString("N"), "prefs.txt");
     }
 
+    protected static void Play(params string[] commands)
+    {
+        foreach (string c in commands) Program.Execute(c);
+    }
+
+    /* Runs frames until the condition holds, at most that long */
+    protected static bool Until(Func<bool> condition, float seconds)
+    {
+        for (float t = 0; t < seconds; t += Host.FrameTime)
+        {
+            if (condition()) return true;
+            Host.Step();
+        }
+        return condition();
+    }
+
+    /* From the start to the chosen level; both ship selectors up */
+    protected static void ToLevel(bool onePlayer, bool second = false)
+    {
+        Program.Start();
+        Play(onePlayer ? "wait 0" : "press DownArrow", "press Return", "wait 0.3", second ? "press DownArrow" : "wait 0", "press Return", "wait 0.5");
+    }
+
+    /* Both players pick the first ship; the countdown runs */
+    protected static void Fight()
+    {
+        ToLevel(false);
+        Play("press Return", "press LeftShift", "wait 4");
+    }
+
+    protected static PlayerShipBehavior Ship(int player)
+    {
+        GameObject g = GameObject.Find("Player " + player);
+        return g == null ? null : g.GetComponent<PlayerShipBehavior>();
+    }
+
     public void Dispose()
     {
         string dir = Path.GetDirectoryName(PlayerPrefs.path);

@@ -89,6 +89,13 @@ namespace UnityEngine
         public void Play(string stateName) { state = stateName; }
         public void SetBool(string name, bool value) { (bools = bools ?? new Dictionary<string, bool>())[name] = value; }
         public bool GetBool(string name) { bool v; return bools != null && bools.TryGetValue(name, out v) && v; }
+
+        internal override Component Copy()
+        {
+            Animator a = (Animator)base.Copy();
+            if (bools != null) a.bools = new Dictionary<string, bool>(bools);
+            return a;
+        }
     }
 
     public class ParticleSystem : Component

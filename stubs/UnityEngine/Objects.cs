@@ -128,7 +128,7 @@ namespace UnityEngine
         public Camera camera { get { return gameObject.camera; } }
         public ParticleSystem particleSystem { get { return gameObject.particleSystem; } }
 
-        internal Component Copy() { return (Component)MemberwiseClone(); }
+        internal virtual Component Copy() { return (Component)MemberwiseClone(); }
     }
 
     public class Behaviour : Component

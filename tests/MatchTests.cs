@@ -7,13 +7,6 @@ public class MatchTests : World
 {
     static string Screen { get { return Program.Show(); } }
 
-    /* Test setup: puts the other ship still, that far in front of a ship */
-    static void InFront(PlayerShipBehavior ship, PlayerShipBehavior other, float distance)
-    {
-        other.transform.position = ship.transform.position + ship.transform.up * distance;
-        other.rigidbody2D.velocity = ship.rigidbody2D.velocity = Vector2.zero;
-    }
-
     [Fact]
     public void ShipSelectorBrowsesTogglesAiAndSpawnsBetweenTheDistances()
     {

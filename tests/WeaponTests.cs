@@ -17,8 +17,7 @@ public class WeaponTests : World
         p1 = Ship(1);
         p2 = Ship(2);
         hurt = p2.GetComponent<DamageInteractor>();
-        p2.transform.position = p1.transform.position + p1.transform.up * distance;
-        p1.rigidbody2D.velocity = p2.rigidbody2D.velocity = Vector2.zero;
+        InFront(p1, p2, distance);
     }
 
     [Fact]

@@ -50,6 +50,13 @@ public abstract class World : IDisposable
         return g == null ? null : g.GetComponent<PlayerShipBehavior>();
     }
 
+    /* Test setup: puts the other ship still, that far in front of a ship */
+    protected static void InFront(PlayerShipBehavior ship, PlayerShipBehavior other, float distance)
+    {
+        other.transform.position = ship.transform.position + ship.transform.up * distance;
+        other.rigidbody2D.velocity = ship.rigidbody2D.velocity = Vector2.zero;
+    }
+
     public void Dispose()
     {
         string dir = Path.GetDirectoryName(PlayerPrefs.path);

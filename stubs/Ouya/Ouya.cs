@@ -67,8 +67,7 @@ public static class OuyaExampleCommon
 
     public static bool GetButton(OuyaSDK.KeyEnum key, OuyaSDK.OuyaPlayer player)
     {
-        KeyValuePair<int, int> s = State(key, player);
-        return Host.frame >= s.Key && Host.frame < s.Value;
+        return Host.Held(State(key, player));
     }
     public static bool GetButtonUp(OuyaSDK.KeyEnum key, OuyaSDK.OuyaPlayer player) { return State(key, player).Value == Host.frame; }
 
@@ -79,8 +78,7 @@ public static class OuyaExampleCommon
     /* Stand-in only: press a button (or push a stick axis) for one frame; releasing the menu button tells its listeners */
     public static void Press(int player, OuyaSDK.KeyEnum key)
     {
-        buttons[new KeyValuePair<OuyaSDK.OuyaPlayer, OuyaSDK.KeyEnum>((OuyaSDK.OuyaPlayer)player, key)] =
-            new KeyValuePair<int, int>(Host.frame + 1, Host.frame + 2);
+        buttons[new KeyValuePair<OuyaSDK.OuyaPlayer, OuyaSDK.KeyEnum>((OuyaSDK.OuyaPlayer)player, key)] = Host.OneFramePress();
         if (key == OuyaSDK.KeyEnum.BUTTON_MENU)
             Host.Later(2, () => { foreach (var l in OuyaSDK.menuListeners.ToList()) l.OuyaMenuButtonUp(); });
     }

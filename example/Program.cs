@@ -43,7 +43,8 @@ public static class Program
                     OuyaSDK.SetConsole(true, Enumerable.Repeat(InstructionMenuBehavior.joyStrOUYA, int.Parse(w[1])).ToArray());
                     break;
                 case "button":
-                    OuyaExampleCommon.Press(int.Parse(w[1]), (OuyaSDK.KeyEnum)Enum.Parse(typeof(OuyaSDK.KeyEnum), w[2]));
+                    OuyaExampleCommon.Press(int.Parse(w[1]), (OuyaSDK.KeyEnum)Enum.Parse(typeof(OuyaSDK.KeyEnum), w[2]),
+                        w.Length > 3 ? float.Parse(w[3], CultureInfo.InvariantCulture) : 1f);
                     Host.Run(Beat);
                     break;
                 case "ouya-pause": OuyaSDK.SendPause(); Host.Step(); break;

@@ -348,10 +348,18 @@ public static class Scenes
     {
         GameObject m = Obj(effect + " Modifier", null, 0, 0, "Modifier");
         Add<SpriteRenderer>(m);
-        Add<Animator>(m);
+        /* The icon fades in on its ship; the clip's event at its end sends it to the GUI slot */
+        AnimationClip fadeIn = new AnimationClip
+        {
+            name = "Fade In", length = 0.5f, events = new[] { new AnimationEvent { time = 0.5f, functionName = "EndAnimation" } }
+        };
+        AnimationClip fadeOut = new AnimationClip { name = "Fade Out", length = 0.5f };
+        Add<Animator>(m, a => a.clips = new[] { fadeIn, fadeOut });
         Add<ModifierApplier>(m, a =>
         {
             a.modifierBehavior = behavior;
+            a.fadeInAnimation = fadeIn;
+            a.fadeOutAnimation = fadeOut;
             a.modifier = new ComponentModifier
             {
                 effectName = effect, component = component, fieldName = field, fieldType = type, fieldValue = value,

@@ -27,6 +27,8 @@ public class FieldTests : World
         Assert.False(loot);
         Assert.Equal(before * mod.fieldValue, (float)target.GetType().GetField(mod.fieldName).GetValue(target));
         ModifierApplier icon = GameObject.FindGameObjectWithTag("Modifier").GetComponent<ModifierApplier>();
+        Play("wait 0.3");
+        Assert.Equal(p1.transform.position, icon.transform.position);
         Transform slot = GameObject.Find("GUI-Player1").transform.FindChild("GUI-Modifiers").GetChild(0);
         Assert.True(Until(() => icon.transform.position == slot.position, 2f));
         Play("wait " + mod.duration);
@@ -45,7 +47,7 @@ public class FieldTests : World
         Assert.InRange(first.transform.position.magnitude, field.radius - 1f, field.radius + 1f);
         int most = 0;
         Until(() => { most = Mathf.RoundToInt(Mathf.Max(most, GameObject.FindGameObjectsWithTag("Asteroid").Length)); return false; }, 40f);
-        Assert.Equal(field.maxItems + 1, most);
+        Assert.Equal(field.maxItems, most);
 
         GameObject[] rocks = GameObject.FindGameObjectsWithTag("Asteroid");
         rocks[0].transform.position = new Vector3(100, 0);
@@ -54,7 +56,7 @@ public class FieldTests : World
         Assert.False(rocks[0]);
         Assert.False(rocks[1]);
         Assert.NotNull(GameObject.Find("Explosion(Clone)"));
-        Assert.True(Until(() => GameObject.FindGameObjectsWithTag("Asteroid").Length == field.maxItems + 1, 30f));
+        Assert.True(Until(() => GameObject.FindGameObjectsWithTag("Asteroid").Length == field.maxItems, 30f));
     }
 
     [Fact]
@@ -102,7 +104,7 @@ public class FieldTests : World
     }
 
     [Fact]
-    public void SpriteAnimatorSetsStatesAndModifierIconsLeaveWhenTheirFadeInEnds()
+    public void SpriteAnimatorSetsTheSpriteOfTheNamedState()
     {
         GameObject g = new GameObject("Sprite");
         SpriteRenderer sprite = g.AddComponent<SpriteRenderer>();
@@ -113,21 +115,5 @@ public class FieldTests : World
         Assert.True(anim.SetAnimationState("boost"));
         Assert.Same(boost, sprite.sprite);
         Assert.False(anim.SetAnimationState("spin"));
-
-        Fight();
-        GameObject owner = Ship(1).gameObject;
-        Transform slot = GameObject.Find("GUI-Player1").transform.FindChild("GUI-Modifiers").GetChild(0);
-        GameObject icon = new GameObject("Icon");
-        icon.AddComponent<Animator>();
-        ModifierApplier applier = icon.AddComponent<ModifierApplier>();
-        applier.modifier = new ComponentModifier { duration = 5f };
-        applier.fadeInAnimation = new AnimationClip { name = "Fade In" };
-        applier.owner = owner;
-        applier.finalTarget = slot;
-        Play("wait 0.5");
-        Assert.Equal("Fade In", icon.GetComponent<Animator>().state);
-        Assert.Equal(owner.transform.position, icon.transform.position);
-        applier.EndAnimation();
-        Assert.True(Until(() => icon.transform.position == slot.position, 2f));
     }
 }

@@ -185,6 +185,9 @@ public class MatchTests : World
         Assert.True(ai.rigidbody2D.velocity.magnitude > 0.5f);
         Host.Run(3f);
         Assert.True(Vector2.Angle(p1.transform.position - ai.transform.position, ai.transform.up) < 60f);
+        InFront(ai, p1, 3f);
+        Host.Run(0.5f);
+        Assert.True(ai.rigidbody2D.velocity.magnitude < 0.5f);
     }
 
     [Fact]
@@ -226,7 +229,9 @@ public class MatchTests : World
         Assert.Contains("text \"> 2 Player <\"", Screen);
         Play("button 1 AXIS_LS_Y");
         Assert.Contains("text \"> Instructions <\"", Screen);
-        Play("button 1 DPAD_UP", "button 1 BUTTON_O", "wait 0.3", "button 1 BUTTON_O", "wait 0.5", "button 1 BUTTON_O", "button 2 BUTTON_O", "wait 4");
+        Play("button 1 AXIS_LS_Y -1");
+        Assert.Contains("text \"> 2 Player <\"", Screen);
+        Play("button 1 BUTTON_O", "wait 0.3", "button 1 BUTTON_O", "wait 0.5", "button 1 BUTTON_O", "button 2 BUTTON_O", "wait 4");
         PlayerShipBehavior p2 = Ship(2);
         Assert.NotNull(p2);
         Play("button 2 BUTTON_R1", "button 2 BUTTON_O");

@@ -123,14 +123,14 @@ public class TitleTests : World
     public void CreditsStopMusicAndGunsUntilAnyKey()
     {
         Program.Start();
-        Play("press DownArrow", "press DownArrow", "press DownArrow", "press DownArrow", "press Return");
+        Play("ouya 1", "press DownArrow", "press DownArrow", "press DownArrow", "press DownArrow", "press Return");
         AudioSource music = GameObject.Find("Jukebox - Menu").GetComponent<AudioSource>();
         Assert.False(music.isPlaying);
         Assert.Contains("text \"Credits\"", Program.Show());
         Assert.DoesNotContain("Quit", Program.Show());
         Assert.All(Object.FindObjectsOfType<DefensiveHardpointBehavior>(), d => Assert.False(d.enabled));
 
-        Play("press Space");
+        Play("button 1 BUTTON_O");
         Assert.True(music.isPlaying);
         Assert.Contains("text \"Quit\"", Program.Show());
         Assert.All(Object.FindObjectsOfType<DefensiveHardpointBehavior>(), d => Assert.True(d.enabled));

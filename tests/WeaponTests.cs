@@ -76,14 +76,15 @@ public class WeaponTests : World
     [Fact]
     public void SlamRamsTheShipAheadAndShakesTheRammer()
     {
-        Duel(4, 6);
+        Duel(4, 10);
         ShipMovement engine = p1.GetComponent<ShipMovement>();
         float max = engine.maxVelocity;
-        p1.rigidbody2D.velocity = p1.transform.up * 5f;
         Play("press RightControl");
         Assert.Equal(max * 2, engine.maxVelocity);
-        Assert.True(Until(() => hurt.hitpoints <= hurt.maxHitpoints - 4, 1.5f));
+        Assert.True(Until(() => hurt.hitpoints <= hurt.maxHitpoints - 4, 2f));
         Assert.Equal("Ship-Shake", p1.GetComponent<Animator>().state);
+        Play("wait 0.5");
+        Assert.InRange(Vector3.Distance(p1.transform.position, p2.transform.position), 1f, 3f);
         Play("wait 2");
         Assert.Equal(max, engine.maxVelocity);
     }

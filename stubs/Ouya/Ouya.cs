@@ -49,6 +49,7 @@ public static class OuyaSDK
         menuListeners.Clear();
         pauseListeners.Clear();
         OuyaExampleCommon.buttons.Clear();
+        OuyaExampleCommon.axes.Clear();
     }
 }
 
@@ -57,6 +58,9 @@ public static class OuyaExampleCommon
     /* (player, key) -> first frame held, first frame released */
     internal static readonly Dictionary<KeyValuePair<OuyaSDK.OuyaPlayer, OuyaSDK.KeyEnum>, KeyValuePair<int, int>> buttons =
         new Dictionary<KeyValuePair<OuyaSDK.OuyaPlayer, OuyaSDK.KeyEnum>, KeyValuePair<int, int>>();
+    /* (player, axis) -> the value it is held at */
+    internal static readonly Dictionary<KeyValuePair<OuyaSDK.OuyaPlayer, OuyaSDK.KeyEnum>, float> axes =
+        new Dictionary<KeyValuePair<OuyaSDK.OuyaPlayer, OuyaSDK.KeyEnum>, float>();
 
     static KeyValuePair<int, int> State(OuyaSDK.KeyEnum key, OuyaSDK.OuyaPlayer player)
     {
@@ -71,14 +75,19 @@ public static class OuyaExampleCommon
     }
     public static bool GetButtonUp(OuyaSDK.KeyEnum key, OuyaSDK.OuyaPlayer player) { return State(key, player).Value == Host.frame; }
 
-    /* A pressed stick axis reads fully over */
-    public static float GetAxis(OuyaSDK.KeyEnum key, OuyaSDK.OuyaPlayer player) { return GetButton(key, player) ? 1f : 0f; }
+    /* A pressed stick axis reads the value it is held at */
+    public static float GetAxis(OuyaSDK.KeyEnum key, OuyaSDK.OuyaPlayer player)
+    {
+        return GetButton(key, player) ? axes[new KeyValuePair<OuyaSDK.OuyaPlayer, OuyaSDK.KeyEnum>(player, key)] : 0f;
+    }
     public static float GetAxisRaw(OuyaSDK.KeyEnum key, OuyaSDK.OuyaPlayer player) { return GetAxis(key, player); }
 
-    /* Stand-in only: press a button (or push a stick axis) for one frame; releasing the menu button tells its listeners */
-    public static void Press(int player, OuyaSDK.KeyEnum key)
+    /* Stand-in only: press a button (or hold a stick axis at a value) for one frame; releasing the menu button tells its listeners */
+    public static void Press(int player, OuyaSDK.KeyEnum key, float value = 1f)
     {
-        buttons[new KeyValuePair<OuyaSDK.OuyaPlayer, OuyaSDK.KeyEnum>((OuyaSDK.OuyaPlayer)player, key)] = Host.OneFramePress();
+        var id = new KeyValuePair<OuyaSDK.OuyaPlayer, OuyaSDK.KeyEnum>((OuyaSDK.OuyaPlayer)player, key);
+        buttons[id] = Host.OneFramePress();
+        axes[id] = Mathf.Clamp(value, -1f, 1f);
         if (key == OuyaSDK.KeyEnum.BUTTON_MENU)
             Host.Later(2, () => { foreach (var l in OuyaSDK.menuListeners.ToList()) l.OuyaMenuButtonUp(); });
     }

@@ -75,9 +75,16 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip, float volumeScale) { plays++; }
     }
 
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+    }
+
     public class AnimationClip : Object
     {
         public float length;
+        public AnimationEvent[] events = new AnimationEvent[0];
     }
 
     public class Animator : Behaviour
@@ -85,8 +92,21 @@ namespace UnityEngine
         Dictionary<string, bool> bools;
         /* Stand-in only: the state last played */
         public string state;
+        /* Stand-in only: the clips that its controller holds */
+        public AnimationClip[] clips = new AnimationClip[0];
 
-        public void Play(string stateName) { state = stateName; }
+        /* Playing a clip it holds calls the clip's events on the object's behaviours at their times, while it plays */
+        public void Play(string stateName)
+        {
+            state = stateName;
+            float start = Time.time;
+            foreach (AnimationClip clip in clips.Where(c => c.name == stateName))
+                foreach (AnimationEvent e in clip.events)
+                    Host.When(() => Time.time >= start + e.time, () =>
+                    {
+                        if (this && state == stateName) Host.SendToObject(gameObject, e.functionName, null);
+                    });
+        }
         public void SetBool(string name, bool value) { (bools = bools ?? new Dictionary<string, bool>())[name] = value; }
         public bool GetBool(string name) { bool v; return bools != null && bools.TryGetValue(name, out v) && v; }
 

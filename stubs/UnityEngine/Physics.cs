@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: plain 2D physics (bodies, circle colliders, contact messages, queries).
-// Not Unity's code: no gravity, no collision response; forces and velocities integrate each fixed step.
+// Not Unity's code: no gravity, no bounce or friction; forces and velocities integrate each fixed step, and
+// touching solid bodies are pushed apart.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -98,6 +99,8 @@ namespace UnityEngine
                     if (!touching.Contains(pair)) started.Add(pair);
                 }
             touching = now;
+            foreach (Tuple<Collider2D, Collider2D> p in now)
+                if (!p.Item1.isTrigger && !p.Item2.isTrigger) Separate(p.Item1, p.Item2);
 
             foreach (Tuple<Collider2D, Collider2D> p in started)
             {
@@ -111,6 +114,29 @@ namespace UnityEngine
                     Host.SendToObject(p.Item1.gameObject, "OnCollisionEnter2D", Contact(p.Item2));
                     Host.SendToObject(p.Item2.gameObject, "OnCollisionEnter2D", Contact(p.Item1));
                 }
+            }
+        }
+
+        /* Pushes two touching colliders' bodies apart along the line between their centres, each by its share of
+         * inverse mass (no body, no move), and takes away the speed with which they approach each other */
+        static void Separate(Collider2D a, Collider2D b)
+        {
+            Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+            float wa = ra == null ? 0f : 1f / ra.mass, wb = rb == null ? 0f : 1f / rb.mass;
+            Vector2 d = b.transform.position - a.transform.position;
+            float dist = d.magnitude;
+            Vector2 n = dist > 0f ? d / dist : new Vector2(0f, 1f);
+            float depth = a.Radius + b.Radius - dist;
+            float approach = Vector2.Dot((ra == null ? Vector2.zero : ra.velocity) - (rb == null ? Vector2.zero : rb.velocity), n);
+            if (ra != null)
+            {
+                ra.transform.position -= (Vector3)(n * depth * wa / (wa + wb));
+                if (approach > 0f) ra.velocity -= n * approach * wa / (wa + wb);
+            }
+            if (rb != null)
+            {
+                rb.transform.position += (Vector3)(n * depth * wb / (wa + wb));
+                if (approach > 0f) rb.velocity += n * approach * wb / (wa + wb);
             }
         }
 

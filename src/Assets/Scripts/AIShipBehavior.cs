@@ -159,6 +159,10 @@ public class AIShipBehavior : MonoBehaviour {
         {
             shipEngine.Propulsion(1);
         }
+        else
+        {
+            shipEngine.Propulsion(0);
+        }
     }
 
     // Update is called once per frame

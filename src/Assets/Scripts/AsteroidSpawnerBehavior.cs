@@ -20,7 +20,7 @@ public class AsteroidSpawnerBehavior : MonoBehaviour {
 
     void SpawnObject()
     {
-        if (itemCounter > maxItems) { return; } // limit the amount of objects in the scene
+        if (itemCounter >= maxItems) { return; } // limit the amount of objects in the scene
 
         itemCounter++;
 

@@ -62,10 +62,15 @@ public static class OuyaExampleCommon
     internal static readonly Dictionary<KeyValuePair<OuyaSDK.OuyaPlayer, OuyaSDK.KeyEnum>, float> axes =
         new Dictionary<KeyValuePair<OuyaSDK.OuyaPlayer, OuyaSDK.KeyEnum>, float>();
 
+    static KeyValuePair<OuyaSDK.OuyaPlayer, OuyaSDK.KeyEnum> Id(OuyaSDK.OuyaPlayer player, OuyaSDK.KeyEnum key)
+    {
+        return new KeyValuePair<OuyaSDK.OuyaPlayer, OuyaSDK.KeyEnum>(player, key);
+    }
+
     static KeyValuePair<int, int> State(OuyaSDK.KeyEnum key, OuyaSDK.OuyaPlayer player)
     {
         KeyValuePair<int, int> s;
-        buttons.TryGetValue(new KeyValuePair<OuyaSDK.OuyaPlayer, OuyaSDK.KeyEnum>(player, key), out s);
+        buttons.TryGetValue(Id(player, key), out s);
         return s;
     }
 
@@ -78,14 +83,14 @@ public static class OuyaExampleCommon
     /* A pressed stick axis reads the value it is held at */
     public static float GetAxis(OuyaSDK.KeyEnum key, OuyaSDK.OuyaPlayer player)
     {
-        return GetButton(key, player) ? axes[new KeyValuePair<OuyaSDK.OuyaPlayer, OuyaSDK.KeyEnum>(player, key)] : 0f;
+        return GetButton(key, player) ? axes[Id(player, key)] : 0f;
     }
     public static float GetAxisRaw(OuyaSDK.KeyEnum key, OuyaSDK.OuyaPlayer player) { return GetAxis(key, player); }
 
     /* Stand-in only: press a button (or hold a stick axis at a value) for one frame; releasing the menu button tells its listeners */
     public static void Press(int player, OuyaSDK.KeyEnum key, float value = 1f)
     {
-        var id = new KeyValuePair<OuyaSDK.OuyaPlayer, OuyaSDK.KeyEnum>((OuyaSDK.OuyaPlayer)player, key);
+        var id = Id((OuyaSDK.OuyaPlayer)player, key);
         buttons[id] = Host.OneFramePress();
         axes[id] = Mathf.Clamp(value, -1f, 1f);
         if (key == OuyaSDK.KeyEnum.BUTTON_MENU)

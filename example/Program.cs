@@ -51,7 +51,8 @@ public static class Program
                 default: Console.WriteLine("unknown command: " + line); break;
             }
         }
-        catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
+        catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException
+            || e is OverflowException)
         {
             Console.WriteLine("bad command: " + line);
         }

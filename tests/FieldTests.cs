@@ -31,6 +31,9 @@ public class FieldTests : World
         Assert.Equal(p1.transform.position, icon.transform.position);
         Transform slot = GameObject.Find("GUI-Player1").transform.FindChild("GUI-Modifiers").GetChild(0);
         Assert.True(Until(() => icon.transform.position == slot.position, 2f));
+        Ship(2).GetComponent<DamageInteractor>().TakeDamage(p1.GetComponent<DamageInteractor>(), 100);
+        Play("wait 0.1");
+        Assert.True(icon);
         Play("wait " + mod.duration);
         Assert.Equal(before, (float)target.GetType().GetField(mod.fieldName).GetValue(target));
         Assert.False(icon);

@@ -57,6 +57,7 @@ public class MatchTests : World
         Fight();
         PlayerShipBehavior p1 = Ship(1), p2 = Ship(2);
         p1.GetComponent<DamageInteractor>().invincible = true;
+        new GameObject("Third") { tag = "Player" }.AddComponent<Rigidbody2D>();
         Vector3 start = p1.transform.position, up = p1.transform.up;
         Play("down UpArrow", "wait 1");
         Assert.True(Vector2.Dot(p1.transform.position - start, up) > 1f);
@@ -75,14 +76,16 @@ public class MatchTests : World
 
         SpriteRenderer reticule = p1.GetComponentInChildren<ReticuleBehavior>().GetComponent<SpriteRenderer>();
         Assert.Equal(0f, reticule.color.a);
+        reticule.GetComponent<ReticuleBehavior>().fadeSpeed = 0.34f; // its steps don't land on the target
         float fov = GameObject.Find("Star Camera").camera.fieldOfView;
         p1.transform.position = new Vector3(-17, 0);
         p2.transform.position = new Vector3(17, 0);
         p1.rigidbody2D.velocity = p2.rigidbody2D.velocity = Vector2.zero;
         Play("wait 3");
         Assert.True(Camera.main.orthographicSize > 18f);
-        Assert.True(reticule.color.a > 0.3f);
-        Assert.True(GameObject.Find("Star Camera").camera.fieldOfView > fov);
+        Assert.InRange(reticule.color.a, 0.59f, 0.61f);
+        /* The star camera keeps its 60 degrees at the main camera's first size, 10 */
+        Assert.InRange(GameObject.Find("Star Camera").camera.fieldOfView - Camera.main.orthographicSize, 49.5f, 50.5f);
     }
 
     [Fact]
@@ -116,6 +119,16 @@ public class MatchTests : World
         Animator[] health = GameObject.Find("GUI-Player1").transform.FindChild("GUI-Health").GetComponentsInChildren<Animator>();
         Assert.Equal(6, health.Length);
         Assert.Equal(5, health.Count(a => a.GetBool("filled")));
+
+        /* Points that don't fill the last row */
+        GUIBarBehavior bar = health[0].transform.parent.GetComponent<GUIBarBehavior>();
+        bar.numberOfRows = 2;
+        GameObject.Find("GUI-Player1").GetComponent<ShipGUI>().SetMaxHitpoints(5);
+        p1.GetComponent<DamageInteractor>().hitpoints = 3;
+        Play("wait 0.1");
+        health = bar.GetComponentsInChildren<Animator>();
+        Assert.Equal(5, health.Length);
+        Assert.Equal(3, health.Count(a => a.GetBool("filled")));
     }
 
     [Fact]

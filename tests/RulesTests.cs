@@ -95,6 +95,9 @@ public class RulesTests : World
         body.mass = 2;
         rock.DealDamage(ship);
         Assert.Equal(30, ship.hitpoints);
+        body.mass = 0.5f;
+        rock.DealDamage(ship);
+        Assert.Equal(15, ship.hitpoints);
     }
 
     [Fact]
@@ -161,5 +164,27 @@ public class RulesTests : World
         Assert.Equal(1f, InputManager.GetAxisRaw("Vertical", 1));
         Assert.True(InputManager.GetButton("FireSecondary", 2));
         Assert.False(InputManager.GetButton("FireSecondary", 1));
+    }
+
+    [Fact]
+    public void CameraWithoutAStarCameraWrapsAndFollowsTheShips()
+    {
+        GameObject main = new GameObject("Main Camera") { tag = "MainCamera" };
+        main.AddComponent<Camera>().orthographicSize = 5f;
+        CameraController controller = main.AddComponent<CameraController>();
+        controller.topLeft = new GameObject("TopLeft").transform;
+        controller.topLeft.position = new Vector3(-10, 10);
+        controller.bottomRight = new GameObject("BottomRight").transform;
+        controller.bottomRight.position = new Vector3(10, -10);
+        controller.checkCameraBounds = controller.checkLevelBounds = false;
+        Transform[] ships = { new GameObject("Ship 1") { tag = "Player" }.transform, new GameObject("Ship 2") { tag = "Player" }.transform };
+        foreach (Transform ship in ships)
+        {
+            ship.gameObject.AddComponent<Rigidbody2D>();
+            ship.position = new Vector3(-40, 0);
+        }
+        Host.Step();
+        Assert.True(ships[0].position.x > -40f);
+        Assert.Equal(ships[0].position.x, main.transform.position.x);
     }
 }

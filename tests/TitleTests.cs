@@ -28,12 +28,26 @@ public class TitleTests : World
         Host.Run(0.1f);
         Assert.NotEqual(0f, Camera.main.transform.position.y);
         Play("wait 0.3");
+        Assert.True(Camera.main.transform.position.y < -0.5f);
         Assert.Equal(1, sound.plays);
         Assert.Contains("text \"> 2 Player <\"", Program.Show());
         Assert.Contains("text \"1 Player\"", Program.Show());
         Play("press DownArrow", "press DownArrow", "press DownArrow", "press DownArrow", "press DownArrow");
         Assert.Contains("text \"> Quit <\"", Program.Show());
         Assert.Equal(5, sound.plays);
+
+        /* A menu child without a text is no item */
+        GameObject menu = new GameObject("Menu");
+        menu.AddComponent<MenuInputBehavior>().autoCreateFromChildren = true;
+        foreach (string item in new[] { "0 - A", "1 - B", "2 - Icon" })
+        {
+            GameObject child = new GameObject(item);
+            child.transform.parent = menu.transform;
+            if (item != "2 - Icon") child.AddComponent<TextMesh>().text = item.Substring(4);
+        }
+        Play("wait 0.3", "press DownArrow", "press DownArrow");
+        Assert.Equal(2, menu.GetComponent<MenuInputBehavior>().menuItems.Length);
+        Assert.Equal("> B <", menu.transform.FindChild("1 - B").GetComponent<TextMesh>().text);
     }
 
     [Fact]

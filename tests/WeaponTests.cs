@@ -93,6 +93,9 @@ public class WeaponTests : World
     public void TerrorTakesTheTargetsControlsForAWhile()
     {
         Duel(5, 3);
+        CustomModifierBehavior other = p2.gameObject.AddComponent<CustomModifierBehavior>();
+        other.duration = 10f;
+        other.StartEffect();
         Play("press RightControl", "wait 0.5");
         Assert.NotNull(p2.GetComponent<TerrorModifierBehavior>());
         Assert.True(p2.disableInput);

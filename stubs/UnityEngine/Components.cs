@@ -131,6 +131,7 @@ namespace UnityEngine
         public int emitted;
 
         public void Emit(int count) { emitted += count; }
+        public int particleCount { get { return 0; } }
         public int GetParticles(Particle[] particles) { return 0; }
         public void SetParticles(Particle[] particles, int size) { }
     }

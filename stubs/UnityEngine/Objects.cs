@@ -40,7 +40,13 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelf = true, prefab;
         public int layer;
-        public string tag = "Untagged";
+        string _tag = "Untagged";
+        /* As in Unity, a tag must name a tag: null is refused */
+        public string tag
+        {
+            get { return _tag; }
+            set { if (value == null) throw new ArgumentException("Tag: is not defined"); _tag = value; }
+        }
         public readonly Transform transform;
 
         public GameObject() : this("New Game Object") { }

@@ -86,7 +86,7 @@ public class AIShipBehavior : MonoBehaviour {
                 {
                     if (distance <= secondaryDistance)
                     {
-                        if (Random.Range(0.0f, 1.0f) >= secondaryChance)
+                        if (Random.Range(0.0f, 1.0f) < secondaryChance)
                         {
                             if (secondaryHardpoint.fireCounter == 0)
                             {

@@ -36,7 +36,7 @@ public class CameraController : MonoBehaviour {
 
     GameObject[] players;
     GameObject[] projectiles;
-    ObjectMoveInfo[] stars;
+    ObjectMoveInfo[] stars = new ObjectMoveInfo[0];
     ObjectMoveInfo[] asteroids;
     Camera starCamera;
 
@@ -45,6 +45,7 @@ public class CameraController : MonoBehaviour {
 
     float globalXOfs;
     float globalYOfs;
+    Vector3 shakeOffset;
     ParticleSystem.Particle[] particles = new ParticleSystem.Particle[100];
 
     float lastTime;
@@ -177,6 +178,7 @@ public class CameraController : MonoBehaviour {
                 ParticleSystem ps =  o.GetComponentInChildren<ParticleSystem>();
                 if ( ps != null )
                 {
+                    if (particles.Length < ps.particleCount) { particles = new ParticleSystem.Particle[ps.particleCount]; }
                     int pscount = ps.GetParticles(particles);
                     Debug.Log("Moving particle system for " + o.name + " particle count = " + pscount);
                     for (int i = 0; i < pscount; i++)
@@ -430,7 +432,7 @@ public class CameraController : MonoBehaviour {
 
         GameObject[] realPlayers = new GameObject[countValidPlayers];
         int rpCnt = 0;
-        for ( int i = 0; i < allPlayers.Length; i++ ) { if (allPlayers[i].rigidbody2D != null) { realPlayers[rpCnt] = allPlayers[i]; rpCnt++; } }
+        for ( int i = 0; i < allPlayers.Length; i++ ) { if (allPlayers[i].rigidbody2D != null && rpCnt < countValidPlayers) { realPlayers[rpCnt] = allPlayers[i]; rpCnt++; } }
 
         return realPlayers;
     }
@@ -506,9 +508,12 @@ public class CameraController : MonoBehaviour {
     void ApplyShakeOffset()
     {
         if ( shakeMagnitude <= 0f ) { return; }
+        //without tracking nothing resets the camera: take back the last offset
+        if ( !trackPlayers ) { transform.position -= shakeOffset; }
+        shakeOffset = new Vector3(globalXOfs, globalYOfs, 0);
         if ( globalXOfs != 0f || globalYOfs != 0f )
         {
-            transform.position += new Vector3(globalXOfs, globalYOfs, 0);
+            transform.position += shakeOffset;
         }
     }
 

@@ -65,17 +65,17 @@ public class DamageInteractor : MonoBehaviour {
             return;
         }
 
-        /* The invincibility check only applies for a small window of time (say, < 0.5 seconds), but this avoids complicated occlusion checks. */
-        if (source.gameObject.tag != ignoreGraceTimeFromTag)
-        {
-            damageGraceCounter = damageGraceTime;
-        }
-
         /* Check if we are invincible or we ignore attacks from that type of projectile or last owner of the projectile */
         if (invincible || source.owner == gameObject || source.CompareTag(ignoreDamageFromTag))
         {
             Debug.Log(name + " ignores damage from " + source.name);
             return;
+        }
+
+        /* The invincibility check only applies for a small window of time (say, < 0.5 seconds), but this avoids complicated occlusion checks. */
+        if (source.gameObject.tag != ignoreGraceTimeFromTag)
+        {
+            damageGraceCounter = damageGraceTime;
         }
 
         dmg = Mathf.RoundToInt(dmg * takeDamageScale);
@@ -128,7 +128,7 @@ public class DamageInteractor : MonoBehaviour {
         /* This is how people will probably remember being destroyed by falling debris in the future */
         if (scaleCollisionDamageWithPhysics && target.rigidbody2D != null)
         {
-            effectiveDamage *= (int)Mathf.Max(target.rigidbody2D.velocity.magnitude, 1f) * (int)target.rigidbody2D.mass;
+            effectiveDamage = Mathf.RoundToInt(effectiveDamage * Mathf.Max(target.rigidbody2D.velocity.magnitude, 1f) * target.rigidbody2D.mass);
         }
 
         effectiveDamage = Mathf.RoundToInt(effectiveDamage * dealDamageScale);

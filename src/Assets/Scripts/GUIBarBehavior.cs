@@ -79,11 +79,11 @@ public class GUIBarBehavior : MonoBehaviour
 		}
 		else
 		{
-			var cols = numberOfPoints/numberOfRows;
+			var cols = (numberOfPoints + numberOfRows - 1)/numberOfRows;
 		
 			for(int i=0; i<cols; i++)
 			{
-				for(int j=0; j<numberOfRows; j++)
+				for(int j=0; j<numberOfRows && i+(j*cols) < numberOfPoints; j++)
 				{
 					var r = Instantiate(pointPrefab, new Vector3(transform.position.x + iconOffset.x + i*padding,  transform.position.y + iconOffset.y + j*padding, transform.position.z), Quaternion.identity) as GameObject;
 					r.transform.parent = transform;
@@ -124,7 +124,7 @@ public class GUIBarBehavior : MonoBehaviour
 
 		while(Mathf.Abs(alpha - target) >= 0.01f) 
 		{	
-			alpha += (step * Time.deltaTime);
+			alpha = Mathf.MoveTowards(alpha, target, Mathf.Abs(step) * Time.deltaTime);
 
 			foreach(var anim in points)
 			{

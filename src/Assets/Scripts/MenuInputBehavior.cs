@@ -137,6 +137,8 @@ public class MenuInputBehavior : MonoBehaviour
 				menuItems[i++] = new MenuInputItem(tm, t.GetComponent<MenuItemBehavior>());
 			}
 		}
+
+		System.Array.Resize(ref menuItems, i);
 	}
 
 	public void Show(bool enable)
@@ -300,11 +302,11 @@ public class MenuInputBehavior : MonoBehaviour
 		}
 		else if(h > deadband)
 		{
-			dir = MenuMovement.Left;
+			dir = MenuMovement.Right;
 		}
 		else if(h < -deadband)
 		{
-			dir = MenuMovement.Right;
+			dir = MenuMovement.Left;
 		}
 		
 		if(dir != MenuMovement.None)

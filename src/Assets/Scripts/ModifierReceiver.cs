@@ -23,8 +23,7 @@ public class ModifierReceiver : MonoBehaviour {
 
         if ( ! string.IsNullOrEmpty(applier.modifierBehavior))
         {
-            gameObject.AddComponent(applier.modifierBehavior);
-            CustomModifierBehavior mb = GetComponent<CustomModifierBehavior>();
+            CustomModifierBehavior mb = gameObject.AddComponent(applier.modifierBehavior) as CustomModifierBehavior;
             mb.duration = applier.modifier.duration;
             mb.StartEffect();
 
@@ -97,7 +96,7 @@ public class ModifierReceiver : MonoBehaviour {
         GameObject[] particleObjects = GameObject.FindGameObjectsWithTag("Modifier");
         foreach (GameObject go in particleObjects)
         {
-            Destroy(go);
+            if (go.GetComponent<ModifierApplier>().owner == gameObject) { Destroy(go); }
         }
     }
 

@@ -9,6 +9,7 @@ public class QuestionMenuBehavior : MonoBehaviour
 	public bool isModal = false;
 	
 	private MenuInputBehavior menuInput;
+	private bool pausedGame;
 
 	// Use this for initialization
 	private void Start ()
@@ -24,6 +25,7 @@ public class QuestionMenuBehavior : MonoBehaviour
 			{
 				PauseMenuBehavior.Pause(true);
 				PauseMenuBehavior.DisablePlayerInput(true);
+				pausedGame = true;
 			}
 		}
 	}
@@ -34,7 +36,7 @@ public class QuestionMenuBehavior : MonoBehaviour
 		
 		if (isModal)
 		{
-			if (Time.timeScale == 0)
+			if (pausedGame && Time.timeScale == 0)
 			{
 				PauseMenuBehavior.Pause(false);
 				PauseMenuBehavior.DisablePlayerInput(false);

@@ -20,7 +20,10 @@ public class ReticuleBehavior : MonoBehaviour
 		CameraController cam = Camera.main.GetComponent<CameraController>();
 		
 		if (cam == null)
+		{
+			enabled = false;
 			return; // Can't do zoom if we don't have a zoom camera
+		}
 		
 		GameObject pauseGo = GameObject.Find("Pause Menu");
 		
@@ -62,7 +65,7 @@ public class ReticuleBehavior : MonoBehaviour
 		
 		while (Mathf.Abs(t - target) >= 0.01f)
 		{
-			t += step * Time.deltaTime;
+			t = Mathf.MoveTowards(t, target, Mathf.Abs(step) * Time.deltaTime);
 			
 			sprite.color = new Color(sprite.color.r, sprite.color.g, sprite.color.b, t);
 			

@@ -220,7 +220,7 @@ public class ScoreController : MonoBehaviour {
 		playerIndex++;
 		opponentIndex++;
 
-		if (totScore >= bestOf || perfectWin)
+		if (playerScores[opponentIndex - 1] > bestOf / 2 || perfectWin)
 		{
 			ShipSelectorBehavior selector = FindSelectorByNumber(playerNumber);
 			selector.Deactivate();

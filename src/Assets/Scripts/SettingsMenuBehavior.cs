@@ -42,7 +42,7 @@ public class SettingsMenuBehavior : MonoBehaviour
 	
 	private void UpdateItems()
 	{
-		OnOffItem(bgmText, bgm.isBgmEnabled());
+		OnOffItem(bgmText, bgm != null && bgm.isBgmEnabled());
 		OnOffItem(sfxText, JukeboxBehavior.isSfxEnabled());
 	}
 	
@@ -51,7 +51,8 @@ public class SettingsMenuBehavior : MonoBehaviour
 		switch (item)
 		{
 			case "Music":
-				bgm.ToggleMusic();
+				if (bgm != null)
+					bgm.ToggleMusic();
 				UpdateItems();
 				break;
 			case "Sfx":

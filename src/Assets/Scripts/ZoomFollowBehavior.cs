@@ -15,7 +15,7 @@ public class ZoomFollowBehavior : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
         parentCam = transform.parent.camera;
-        offset = camera.fieldOfView - parentCam.orthographicSize;
+        offset = camera.fieldOfView;
         /* The parent camera should be at max zoom (least cinematic) when this script starts. */
         origOrtho = parentCam.orthographicSize;
 	}

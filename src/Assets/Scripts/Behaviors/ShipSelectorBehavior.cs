@@ -117,7 +117,7 @@ public class ShipSelectorBehavior : MonoBehaviour
 
         Transform tmpShip = this.transform.FindChild("SelectorSpot");
         newShip.collider2D.enabled = false;
-        newShip.tag = null;
+        newShip.tag = "Untagged";
         newShip.transform.position = tmpShip.position;
         newShip.transform.localScale = tmpShip.lossyScale;
         newShip.transform.parent = gameObject.transform;

@@ -143,7 +143,7 @@ public class TitleMenuBehavior : MonoBehaviour
             float val = (amount / MenuInputBehavior.inputTime) * Time.deltaTime;
             Camera.main.transform.position += new Vector3(
                 0f,
-                val * Mathf.Sin(t / d * Mathf.PI * 0.5f));
+                val * Mathf.Sin(t * Mathf.PI * 0.5f));
             totalT += Time.deltaTime;
 
             yield return 0;

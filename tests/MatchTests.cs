@@ -77,7 +77,6 @@ public class MatchTests : World
         SpriteRenderer reticule = p1.GetComponentInChildren<ReticuleBehavior>().GetComponent<SpriteRenderer>();
         Assert.Equal(0f, reticule.color.a);
         reticule.GetComponent<ReticuleBehavior>().fadeSpeed = 0.34f; // its steps don't land on the target
-        float fov = GameObject.Find("Star Camera").camera.fieldOfView;
         p1.transform.position = new Vector3(-17, 0);
         p2.transform.position = new Vector3(17, 0);
         p1.rigidbody2D.velocity = p2.rigidbody2D.velocity = Vector2.zero;

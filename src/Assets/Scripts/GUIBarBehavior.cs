@@ -21,7 +21,6 @@ public class GUIBarBehavior : MonoBehaviour
 
 	private Animator[] points;
 
-	// SEED
 	public float padding = 0.25f;
 	public int numberOfRows = 2;
 	public float angleInc = 15f;

@@ -5,7 +5,6 @@ public class GUIModifierLayoutBehavior : MonoBehaviour
 	Transform[] slots;
 	ModifierApplier[] activeObjects;
 	
-	// SEED
 	public int maxSlots = 10;
 	public float padding = 1.0f;
 	

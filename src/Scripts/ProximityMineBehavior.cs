@@ -12,7 +12,7 @@ public class ProximityMineBehavior : BaseProjectileBehavior {
 	{
 		damageInteractor = GetComponent<DamageInteractor>();
 		damageInteractor.OnDeath += Die;
-        rigidbody2D.velocity = transform.up * 0;
+        rigidbody2D.velocity = Vector2.zero;
 	}
 	
 	void CheckDuration ()

@@ -68,9 +68,7 @@ public class AIShipBehavior : MonoBehaviour {
             return;
         }
 
-        Vector2 dispVector = Vector2.zero;
-
-        float angle = Vector2.Angle((currentTarget.transform.position + new Vector3(dispVector.x, dispVector.y)) - transform.position, transform.up);
+        float angle = Vector2.Angle(currentTarget.transform.position - transform.position, transform.up);
         float distance = Vector2.Distance(transform.position, currentTarget.transform.position);
 
         /* Figure out how far our bullets will travel */

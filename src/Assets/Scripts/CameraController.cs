@@ -198,8 +198,7 @@ public class CameraController : MonoBehaviour {
         {
             if ( p != null )
             {
-                Vector3 ofs = p.transform.position + dist;
-                p.transform.position = ofs;
+                p.transform.position += dist;
                 MovePlayerProjectiles(p, dist);
             }
         }
@@ -277,41 +276,38 @@ public class CameraController : MonoBehaviour {
         float smallY = transform.position.y - (halfHeight * cameraMargin);
         float bigY = transform.position.y + (halfHeight * cameraMargin);
 
-        GameObject shipObject = player;
-        Vector3 shipPos = shipObject.transform.position;
+        Vector3 shipPos = player.transform.position;
 
         float transferMarginFactor = 1 + ( 1f - transferMargin );
-            float xfactor = transferMarginFactor;
-            float yfactor = transferMarginFactor;
 
-        float X = halfWidth * xfactor;
-        float Y = halfHeight * yfactor;
+        float X = halfWidth * transferMarginFactor;
+        float Y = halfHeight * transferMarginFactor;
 
         //player left boundary
         if (shipPos.x < smallX) 
         {
-            shipObject.transform.position = new Vector3(bigX + X, shipPos.y, shipPos.z);
+            player.transform.position = new Vector3(bigX + X, shipPos.y, shipPos.z);
             didCollide = true;
         }
 
         //player right boundary
         if (shipPos.x > bigX) 
         {
-            shipObject.transform.position = new Vector3(smallX - X, shipPos.y, shipPos.z); 
+            player.transform.position = new Vector3(smallX - X, shipPos.y, shipPos.z); 
             didCollide = true;
         }
 
         //player bottom boundary
         if (shipPos.y < smallY)  
         {
-            shipObject.transform.position = new Vector3(shipPos.x, bigY + Y, shipPos.z); 
+            player.transform.position = new Vector3(shipPos.x, bigY + Y, shipPos.z); 
             didCollide = true;
         }
 
         //player top boundary
         if (shipPos.y > bigY) 
         {
-            shipObject.transform.position = new Vector3(shipPos.x, smallY - Y, shipPos.z); 
+            player.transform.position = new Vector3(shipPos.x, smallY - Y, shipPos.z); 
 
             didCollide = true;
         }
@@ -341,7 +337,6 @@ public class CameraController : MonoBehaviour {
 
     bool CheckCameraBounds()
     {
-        bool collidedCamera = false;
         if ( players.Length <= 1 || players[1] == null )
         {
             return false;
@@ -360,9 +355,7 @@ public class CameraController : MonoBehaviour {
             innerObject = p1;
         }
 
-        collidedCamera = CheckCameraBoundsForPlayer(outerObject, innerObject);
-
-        return collidedCamera;
+        return CheckCameraBoundsForPlayer(outerObject, innerObject);
     }
 
     void CameraZoom(float deltaTime)
@@ -403,10 +396,7 @@ public class CameraController : MonoBehaviour {
 
         if (smoothZoom != 0f)
         {
-            float z = smoothZoom;
-            float A = baseDistance - camera.orthographicSize;
-            float tFrame = deltaTime;
-            camera.orthographicSize += A * tFrame / z;
+            camera.orthographicSize += (baseDistance - camera.orthographicSize) * deltaTime / smoothZoom;
         } else {
             camera.orthographicSize = baseDistance;
         }

@@ -16,8 +16,6 @@ public class FontBlinkBehavior : MonoBehaviour
 
 	IEnumerator Blink(TextMesh txt)
 	{
-		var rate = speed / 1f;
-
 		var alpha = txt.color.a;
 		
 		Debug.Log("Blink alpha = " + alpha);
@@ -26,7 +24,7 @@ public class FontBlinkBehavior : MonoBehaviour
 		{
 			while(alpha >= 0.0f)
 			{
-				alpha -= rate * Time.deltaTime;
+				alpha -= speed * Time.deltaTime;
 				
 				txt.color = new Color(txt.color.r, txt.color.g, txt.color.b, alpha);
 				
@@ -35,7 +33,7 @@ public class FontBlinkBehavior : MonoBehaviour
 			
 			while(alpha <= 1.0f)
 			{
-				alpha += rate * Time.deltaTime;
+				alpha += speed * Time.deltaTime;
 				
 				txt.color = new Color(txt.color.r, txt.color.g, txt.color.b, alpha);
 

@@ -117,10 +117,6 @@ public class GUIBarBehavior : MonoBehaviour
 		if(target == 0f)
 			alpha = 1f;
 
-		var dir = Mathf.Sign(target - alpha);
-
-		step *= dir;
-
 		while(Mathf.Abs(alpha - target) >= 0.01f) 
 		{	
 			alpha = Mathf.MoveTowards(alpha, target, Mathf.Abs(step) * Time.deltaTime);

@@ -256,7 +256,7 @@ public class PlayerShipBehavior : MonoBehaviour {
     /* Do something when the ship takes damage */
     private void Damage(DamageInteractor source, int dmg)
     {
-        if ((float)dmg >= dmgInteractor.maxHitpoints * 0.1f)
+        if (dmg >= dmgInteractor.maxHitpoints * 0.1f)
         {
             anim.Play("Ship-Shake");
         }

@@ -57,10 +57,6 @@ public class ReticuleBehavior : MonoBehaviour
 	
 	private IEnumerator Fade(float target, float step)
 	{
-		float dir = Mathf.Sign(target - sprite.color.a);
-		
-		step *= dir;
-		
 		float t = sprite.color.a;
 		
 		while (Mathf.Abs(t - target) >= 0.01f)

@@ -204,8 +204,6 @@ public class ScoreController : MonoBehaviour {
 		if (roundEnded)
 			return;
 		
-		int totScore = playerScores[0] + playerScores[1];
-
 		int playerIndex = 0;
 		int opponentIndex = 1;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Marks an object as destructible.
-/// Provides handling for when a victim is struck by a DamageInflictor.
+/// Provides handling for when a victim is struck by another DamageInteractor.
 /// - Provides callback `OnDeath(GameObject victim, DamageInteractor killedBy)` for the destructee.
 /// - Plays audio clip `takeDamageSound` when damage is taken.
 /// </summary>

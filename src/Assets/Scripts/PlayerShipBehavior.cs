@@ -11,7 +11,7 @@ public class PlayerShipBehavior : MonoBehaviour {
     public event ShipExploded OnShipExploded;
 
     public delegate void ShipExploding(int playerNumber);
-    public event ShipExploded OnShipExploding;
+    public event ShipExploding OnShipExploding;
 
     #region "Public Members"
     public string playerName;
@@ -318,8 +318,8 @@ public class PlayerShipBehavior : MonoBehaviour {
             shipEngine.Propulsion(0);
         }
 
-        float input2 = horizontalInput != null ? InputManager.GetAxis(horizontalInput, playerNumber) : 0;
-        shipEngine.Turn(input2);
+        float turnInput = horizontalInput != null ? InputManager.GetAxis(horizontalInput, playerNumber) : 0;
+        shipEngine.Turn(turnInput);
     }
 
 	// Update is called once per frame

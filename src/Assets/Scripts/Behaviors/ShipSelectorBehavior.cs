@@ -115,11 +115,11 @@ public class ShipSelectorBehavior : MonoBehaviour
         GameObject newShip = Instantiate(data.shipPrefab) as GameObject;
         PlayerShipBehavior psb = newShip.GetComponent<PlayerShipBehavior>();
 
-        Transform tmpShip = this.transform.FindChild("SelectorSpot");
+        Transform selectorSpot = this.transform.FindChild("SelectorSpot");
         newShip.collider2D.enabled = false;
         newShip.tag = "Untagged";
-        newShip.transform.position = tmpShip.position;
-        newShip.transform.localScale = tmpShip.lossyScale;
+        newShip.transform.position = selectorSpot.position;
+        newShip.transform.localScale = selectorSpot.lossyScale;
         newShip.transform.parent = gameObject.transform;
         newShip.layer = gameObject.layer;
         psb.disableInput = true;

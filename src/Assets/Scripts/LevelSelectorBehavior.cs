@@ -22,7 +22,7 @@ public class LevelSelectorBehavior : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
-		PlayerPrefs.DeleteKey("BESTOF");
+		PlayerPrefs.DeleteKey(ScoreController.KEY_BESTOF);
 
 		menuInput = GetComponent<MenuInputBehavior>();
 		menuInput.OnMenuMove += MenuMove;
@@ -79,7 +79,7 @@ public class LevelSelectorBehavior : MonoBehaviour
 		if(bestOf.text.EndsWith("5"))
 			num = 3;
 
-		PlayerPrefs.SetInt("BESTOF", num);
+		PlayerPrefs.SetInt(ScoreController.KEY_BESTOF, num);
 		bestOf.text = bestOf.text.Substring(0, bestOf.text.Length-1) + num.ToString();
 	}
 

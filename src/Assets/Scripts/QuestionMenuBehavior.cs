@@ -21,7 +21,7 @@ public class QuestionMenuBehavior : MonoBehaviour
 		
 		if (isModal)
 		{
-			if (Time.timeScale != 0)
+			if (Time.timeScale != PauseMenuBehavior.PAUSE_SCALE)
 			{
 				PauseMenuBehavior.Pause(true);
 				PauseMenuBehavior.DisablePlayerInput(true);
@@ -36,7 +36,7 @@ public class QuestionMenuBehavior : MonoBehaviour
 		
 		if (isModal)
 		{
-			if (pausedGame && Time.timeScale == 0)
+			if (pausedGame && Time.timeScale == PauseMenuBehavior.PAUSE_SCALE)
 			{
 				PauseMenuBehavior.Pause(false);
 				PauseMenuBehavior.DisablePlayerInput(false);

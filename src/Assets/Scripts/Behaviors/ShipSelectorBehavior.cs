@@ -449,7 +449,7 @@ public class ShipSelectorBehavior : MonoBehaviour
         if (isAI &&
             spawnedPlayer != null &&
             jumpInMenuPrefab != null &&
-            Time.timeScale != 0 &&
+            Time.timeScale != PauseMenuBehavior.PAUSE_SCALE &&
             InputManager.GetButton(primaryInput, playerNumber))
         {
             GameObject menu = Instantiate(jumpInMenuPrefab) as GameObject;

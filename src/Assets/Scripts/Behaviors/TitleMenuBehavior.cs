@@ -60,7 +60,7 @@ public class TitleMenuBehavior : MonoBehaviour
 
     private void DeleteTempPrefs()
     {
-        for (int i = 1; i <= 2; i++)
+        for (int i = 1; i <= ScoreController.numPlayers; i++)
         {
             DeleteKeyForPlayer(i, KEY_AI);
             DeleteKeyForPlayer(i, KEY_RANDOM);

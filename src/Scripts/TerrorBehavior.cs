@@ -84,13 +84,10 @@ public class TerrorBehavior : BaseProjectileBehavior
     {
         durationCnt += Time.deltaTime;
 
+        // when duration has expired, kill
         if (durationCnt >= duration)
         {
-            // when duration has expired, kill
-            if (durationCnt >= duration)
-            {
-                Destroy(gameObject);
-            }
+            Destroy(gameObject);
         }
     }
 

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/* Jobs 16, 17, 22 and 23: power-ups and modifiers, asteroids, the environment, small parts */
+/* Power-ups and modifiers, asteroids, the environment, small parts */
 public class FieldTests : World
 {
     [Fact]

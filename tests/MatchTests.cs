@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/* Jobs 10, 11, 12, 13, 15, 18, 19, 20, 21 and 24: a match in the example's levels */
+/* A match in the example's levels */
 public class MatchTests : World
 {
     static string Screen { get { return Program.Show(); } }

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/* Jobs 1 to 9: the start, the title menu and what it opens */
+/* The start, the title menu and what it opens */
 public class TitleTests : World
 {
     static MenuInputBehavior Menu { get { return GameObject.Find("Title Menu").GetComponent<MenuInputBehavior>(); } }

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/* Job 14: each secondary weapon fired by player 1's ship at player 2's, in the example's level */
+/* Each secondary weapon fired by player 1's ship at player 2's, in the example's level */
 public class WeaponTests : World
 {
     PlayerShipBehavior p1, p2;

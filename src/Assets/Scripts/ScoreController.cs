@@ -214,11 +214,12 @@ public class ScoreController : MonoBehaviour {
 		}
 
 		bool perfectWin = playerScores[playerIndex] == 0 && playerScores[opponentIndex] == Mathf.CeilToInt(bestOf / 2.0f);
+		bool majorityWin = playerScores[opponentIndex] > bestOf / 2;
 
 		playerIndex++;
 		opponentIndex++;
 
-		if (playerScores[opponentIndex - 1] > bestOf / 2 || perfectWin)
+		if (majorityWin || perfectWin)
 		{
 			ShipSelectorBehavior selector = FindSelectorByNumber(playerNumber);
 			selector.Deactivate();
